@@ -1,5 +1,4 @@
 using SOLNOZO.ADSApi.Clients.Models;
-using SOLNOZO.PredTicketAPI.Interfaces;
 
 namespace SOLNOZO.ADSApi.Clients
 {
@@ -142,7 +141,7 @@ namespace SOLNOZO.ADSApi.Clients
 
             // Each zone becomes its own order-1 tariff-area restriction, in the order the zones
             // are enumerated.
-            if (prepaidTicket.PrepaidTicketZones.Count() > 0)
+            if (prepaidTicket.PrepaidTicketZones?.Count() > 0)
             {
                 foreach (var z in prepaidTicket.PrepaidTicketZones)
                 {
