@@ -94,10 +94,10 @@ public class ComDmnClient : IComDmnClient
            .Append("/v3/companies");
 
         var queryParams = new List<string>();
-        // Null values and values whose text is empty are skipped. DateTime is formatted with a
-        // literal Z and no conversion to UTC, so a local time is sent as though it were UTC. Names
+        // Null values and values whose text is empty are skipped. DateTime is formatted with the
+        // invariant culture and a literal Z, a local time converted to UTC first. Names
         // and values are percent-escaped.
-        void Add(string name, object? value) { if (value != null) { var v = value is DateTime dt ? dt.ToString("yyyy-MM-ddTHH:mm:ssZ") : value.ToString() ?? ""; if (!string.IsNullOrEmpty(v)) queryParams.Add($"{Uri.EscapeDataString(name)}={Uri.EscapeDataString(v)}"); } }
+        void Add(string name, object? value) { if (value != null) { var v = value is DateTime dt ? (dt.Kind == DateTimeKind.Local ? dt.ToUniversalTime() : dt).ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture) : value.ToString() ?? ""; if (!string.IsNullOrEmpty(v)) queryParams.Add($"{Uri.EscapeDataString(name)}={Uri.EscapeDataString(v)}"); } }
         Add("pageNumber", query.PageNumber);
         Add("pageSize", query.PageSize);
         Add("businessId", query.BusinessId);
@@ -135,7 +135,7 @@ public class ComDmnClient : IComDmnClient
 
         if (!response.IsSuccessStatusCode)
         {
-            var errorMessage = "";
+            var errorMessage = contentStr;
             try
             {
                 var error = Newtonsoft.Json.JsonConvert.DeserializeObject<AdsApiErrorResponse>(contentStr);
@@ -153,8 +153,8 @@ public class ComDmnClient : IComDmnClient
             {
                 if (response.StatusCode == HttpStatusCode.NotFound)
                 {
-                    // When the JSON parse itself failed on a non-404, errorMessage is still empty
-                    // here.
+                    // When the JSON parse itself failed on a non-404, errorMessage still holds the
+                    // raw body here.
                     errorMessage = $"Url not found: {response.RequestMessage!.RequestUri}";
                 }
                 throw new Exception($"COM DMN API error ({response.StatusCode}): {errorMessage}");

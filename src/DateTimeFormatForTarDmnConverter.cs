@@ -25,8 +25,9 @@ public class DateTimeFormatForTarDmnConverter : JsonConverter<DateTime>
     public override DateTime ReadJson(JsonReader reader, Type objectType, DateTime existingValue, bool hasExistingValue, JsonSerializer serializer)
     {
         var value = reader.Value;
+        // A date the reader parsed without an offset has Kind Unspecified and is taken as UTC, not local.
         if (value is DateTime dateTimeValue)
-            return dateTimeValue.ToUniversalTime();
+            return dateTimeValue.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(dateTimeValue, DateTimeKind.Utc) : dateTimeValue.ToUniversalTime();
         // Strings without an offset are read as UTC and converted to UTC, so Kind is Utc and the
         // value can be written back unchanged.
         if (value is string stringValue)

@@ -128,10 +128,10 @@ public class EpiDmnClient : IEpiDmnClient
         {
             if (value == null) return;
             string str;
-            // DateTime is formatted with the current culture and without UTC conversion, so a
-            // local time gets a Z suffix unchanged; e.g. 14:30 local is sent as ...T14:30:00Z.
+            // DateTime is formatted with the invariant culture; a local time is converted to UTC
+            // first, other kinds are taken as UTC; e.g. 14:30 local at UTC+1 is sent as ...T13:30:00Z.
             if (value is DateTime dt)
-                str = dt.ToString("yyyy-MM-ddTHH:mm:ssZ");
+                str = (dt.Kind == DateTimeKind.Local ? dt.ToUniversalTime() : dt).ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture);
             else
                 str = value.ToString() ?? "";
             // Empty strings are skipped like nulls, so an empty filter is never sent as "name=".

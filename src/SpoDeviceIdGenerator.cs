@@ -46,7 +46,7 @@ namespace SOLNOZO.ADSApi.Clients
         {
             // The value changes only once a day, so every request made on the same day gets the
             // same id.
-            string raw = "11" + DateTime.Now.ToString("yyyyMMdd");
+            string raw = "11" + DateTime.Now.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture);
             return Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(raw));
         }
     }

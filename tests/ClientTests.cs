@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net;
 using Newtonsoft.Json;
 using SOLNOZO.ADSApi.Clients.Models;
@@ -22,6 +23,8 @@ public class ClientTests
             CodedPGID = "a&b c", PageSize = 5, PageNumber = 0, Pgid = "", TariffCode = null,
             ValidOnDate = new DateTime(2026, 3, 4, 5, 6, 7, DateTimeKind.Utc),
         });
+        CultureInfo.CurrentCulture = new CultureInfo("fi-FI");
+        await epi.FindProductsAsync(new ProductFindQueryV2 { CreationDateFrom = new DateTime(2026, 3, 4, 14, 6, 7, DateTimeKind.Local) });
 
         Assert.Equal((HttpMethod.Post, "http://ads.test/api/v2/products"), (_http.Requests[0].Method, _http.Requests[0].Url));
         Assert.Equal(("dev", "req"), (_http.Requests[0].Headers["spo-deviceid"], _http.Requests[0].Headers["spo-requestID"]));
@@ -30,6 +33,7 @@ public class ClientTests
         Assert.Equal("http://ads.test/api/v2/products?pageNumber=0&pageSize=5&codedPGID=a%26b%20c&validOnDate=2026-03-04T05%3A06%3A07Z", _http.Requests[1].Url);
         Assert.Equal(5, Assert.Single(page.Embedded!.ProductResourceV2List!).ProductId);
         Assert.Equal(1, page.Page!.TotalElements);
+        Assert.Equal("http://ads.test/api/v2/products?creationDateFrom=2026-03-04T05%3A06%3A07Z", _http.Requests[2].Url);
     }
 
     [Fact]
@@ -183,6 +187,8 @@ public class ClientTests
         Assert.Equal("dev", sent.Headers["spo-deviceid"]);
         Assert.Equal("2026-05-06T07:08:09Z", (string)sent.Json["tariffDataDate"]!);
         Assert.Equal(9, (int)sent.Json["tariffsData"]![0]!["transContractId"]!);
+        var read = JsonConvert.DeserializeObject<SPOTariffImportOrder>("{\"tariffDataDate\":\"2026-05-06T07:08:09\"}")!;
+        Assert.Equal(new DateTime(2026, 5, 6, 7, 8, 9, DateTimeKind.Utc), read.TariffDataDate);
     }
 
     [Fact]

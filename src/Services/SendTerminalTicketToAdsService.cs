@@ -246,9 +246,8 @@ public class SendTerminalTicketToAdsService : ISendTerminalTicketToAdsService
             var device_id = _spoDeviceIdGenerator.Generate_spo_deviceid();
             var req_id = _spoDeviceIdGenerator.Generate_spo_requestid();
             var r = await _comDmnClient.FindCompaniesAsync(query, device_id, req_id, req_id);
-            // Returns 0 when the response has no company list; an empty list throws and is
-            // rewrapped below.
-            return r.Embedded?.CompanyResourceLightList?[0]?.ComId ?? 0;
+            // Returns 0 when the response has no company list or an empty one.
+            return r.Embedded?.CompanyResourceLightList?.FirstOrDefault()?.ComId ?? 0;
         }
         catch (Exception err)
         {
