@@ -49,9 +49,9 @@ public class SendTerminalTicketToAdsService : ISendTerminalTicketToAdsService
         // The identifier joins agency, terminal and transaction number with hyphens, e.g. agency
         // 12, terminal 345, transaction 6789 gives "12-345-6789"; it stays the same across retries
         // of one ticket.
-        var TransactionUniqueId = $"{tt.AgencyNumber}-{tt.TerminalNumber}-{tt.TransactionNumber}";
+        var transactionUniqueId = $"{tt.AgencyNumber}-{tt.TerminalNumber}-{tt.TransactionNumber}";
         var valPost = new ValDmnSetOfValidationV2Post();
-        valPost.TransactionUniqueIdentifier = TransactionUniqueId;
+        valPost.TransactionUniqueIdentifier = transactionUniqueId;
         valPost.ValidationSetType = "Single";
         valPost.OperationResourceGID = new();
         valPost.OperationResourceGID.OperationSpoGid = Guid.NewGuid().ToString();
@@ -69,7 +69,7 @@ public class SendTerminalTicketToAdsService : ISendTerminalTicketToAdsService
             return (ExportAdsStatusEnum.ProductDefinitionIdNotFound, $"ProductDefinitionId not found for NICLTicketTicketId = {tt.ToSet_NICLTicketTicketId}");
         }
 
-        var _valDmnValidation = new ValDmnValidationV3Post()
+        var valDmnValidation = new ValDmnValidationV3Post()
         {
             EventDate = DateTime.SpecifyKind(tt.TransactionDateTime, DateTimeKind.Utc),
             IsMainValidation = true,
@@ -104,7 +104,7 @@ public class SendTerminalTicketToAdsService : ISendTerminalTicketToAdsService
             PaymentType = "0"
         };
 
-        _valDmnValidation.AdditionalParameters = [];
+        valDmnValidation.AdditionalParameters = [];
         var tid = tt.ToSet_TariffNumber;
         // Only an exactly empty tariff number is skipped; a null value still adds a TariffId
         // parameter with a null value.
@@ -113,24 +113,24 @@ public class SendTerminalTicketToAdsService : ISendTerminalTicketToAdsService
             var valTariffId = new ValDmnAdditionalParameter();
             valTariffId.ParameterCode = "TariffId";
             valTariffId.ParameterValue = tid;
-            _valDmnValidation.AdditionalParameters.Add(valTariffId);
+            valDmnValidation.AdditionalParameters.Add(valTariffId);
         }
 
         {
             var valParam = new ValDmnAdditionalParameter();
             valParam.ParameterCode = "INSRES";
             valParam.ParameterValue = "OK";
-            _valDmnValidation.AdditionalParameters.Add(valParam);
+            valDmnValidation.AdditionalParameters.Add(valParam);
 
             valParam = new ValDmnAdditionalParameter();
             valParam.ParameterCode = "NICLTID";
             // A missing QR ticket id is sent as an empty string, so the NICLTID parameter is
             // always present.
             valParam.ParameterValue = tt.QRTicketId ?? "";
-            _valDmnValidation.AdditionalParameters.Add(valParam);
+            valDmnValidation.AdditionalParameters.Add(valParam);
         }
 
-        valPost.Validations.Add(_valDmnValidation);
+        valPost.Validations.Add(valDmnValidation);
 
         try
         {
@@ -211,8 +211,7 @@ public class SendTerminalTicketToAdsService : ISendTerminalTicketToAdsService
             var productQuery = new ProductFindQueryV2 { CodedPGID = ticketId, PageSize = 1 };
             var device_id = _spoDeviceIdGenerator.Generate_spo_deviceid();
             var req_id = _spoDeviceIdGenerator.Generate_spo_requestid();
-            Task<PagedModelProductResourceV2> getProductDefinitionCandidateList = _epiDmnClient.FindProductsAsync(productQuery, device_id, req_id, req_id);
-            var productDefinitionResult = await getProductDefinitionCandidateList;
+            var productDefinitionResult = await _epiDmnClient.FindProductsAsync(productQuery, device_id, req_id, req_id);
 
             var productDefinition = productDefinitionResult.Embedded?.ProductResourceV2List?.FirstOrDefault();
             if (productDefinition == null)
@@ -245,9 +244,9 @@ public class SendTerminalTicketToAdsService : ISendTerminalTicketToAdsService
 
             var device_id = _spoDeviceIdGenerator.Generate_spo_deviceid();
             var req_id = _spoDeviceIdGenerator.Generate_spo_requestid();
-            var r = await _comDmnClient.FindCompaniesAsync(query, device_id, req_id, req_id);
+            var companies = await _comDmnClient.FindCompaniesAsync(query, device_id, req_id, req_id);
             // Returns 0 when the response has no company list or an empty one.
-            return r.Embedded?.CompanyResourceLightList?.FirstOrDefault()?.ComId ?? 0;
+            return companies.Embedded?.CompanyResourceLightList?.FirstOrDefault()?.ComId ?? 0;
         }
         catch (Exception err)
         {
